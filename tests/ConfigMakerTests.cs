@@ -57,6 +57,11 @@ namespace Tests
             Assert.Equal(new[] { "scene" }, Slices(outputs, "Paths"));
             Assert.Equal(new[] { "" }, Slices(outputs, "Values names"));
             Assert.Equal(new[] { "a" }, Slices(outputs, "Strings names"));
+
+            outputs = FMaker.Frame(@"{""Remove String"":[true], ""Remove Group If Zero Count"":[true]}");
+
+            Assert.Empty(Slices(outputs, "Paths"));
+            Assert.Equal("{}", Data(outputs).ToString());
         }
 
         [Fact]

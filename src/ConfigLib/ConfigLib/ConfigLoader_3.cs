@@ -237,7 +237,7 @@ namespace ConfigLoader3
         }
 
         internal bool RemoveString(ISpread<string> FInVarName, ISpread<string> FInVarPath, bool RemoveIfZeroCount) {
-
+            bool res = false;
             for (int i = 0; i < FInVarName.SliceCount; i++)
             {
                 if (this.Data.ContainsKey(FInVarPath[i]))
@@ -254,9 +254,10 @@ namespace ConfigLoader3
                     {
                         this.Data.Remove(FInVarPath[i]);
                     }
+                    res = true;
                 }
             }
-            return false;
+            return res;
         }
 
         internal bool RemoveColor(ISpread<string> FInVarName, ISpread<string> FInVarPath, bool RemoveIfZeroCount)
