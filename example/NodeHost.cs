@@ -37,7 +37,7 @@ namespace Example
                     continue;
                 }
                 Type slice = field.FieldType.GetGenericArguments()[0];
-                dynamic pin = NewSpread(slice, new JArray(DefaultSlice(slice, input?.DefaultString)));
+                dynamic pin = NewSpread(slice, new JArray(DefaultSlice(slice, input)));
                 pin.IsChanged = true;
                 field.SetValue(FNode, pin);
                 if (output != null)
@@ -83,15 +83,24 @@ namespace Example
             return outputs;
         }
 
-        private static JToken DefaultSlice(Type slice, string defaultString)
+        //an unset pin starts at the default that its attribute declares
+        private static JToken DefaultSlice(Type slice, InputAttribute input)
         {
             if (slice == typeof(string))
             {
-                return defaultString ?? "";
+                return input?.DefaultString ?? "";
+            }
+            if (slice == typeof(bool))
+            {
+                return input != null && input.DefaultBoolean;
             }
             if (slice.IsGenericType)
             {
-                return new JArray(DefaultSlice(slice.GetGenericArguments()[0], null));
+                return new JArray(DefaultSlice(slice.GetGenericArguments()[0], input));
+            }
+            if (input != null && slice.IsPrimitive)
+            {
+                return JToken.FromObject(Convert.ChangeType(input.DefaultValue, slice));
             }
             return JToken.FromObject(Activator.CreateInstance(slice));
         }

@@ -1,5 +1,5 @@
 // Stand-in for vvvv's plug-in interface (VVVV.PluginInterfaces.V2): the node attributes,
-// IPluginEvaluate and the pin interfaces, with only the members that the nodes use.
+// IPluginEvaluate and the pin interfaces, with only the members that the nodes and the host use.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +35,8 @@ namespace VVVV.PluginInterfaces.V2
         public bool IsBang { get; set; }
         public StringType StringType { get; set; }
         public string DefaultString { get; set; }
+        public double DefaultValue { get; set; }
+        public bool DefaultBoolean { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
