@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using VVVV.PluginInterfaces.V2;
 using VVVV.Utils.VColor;
