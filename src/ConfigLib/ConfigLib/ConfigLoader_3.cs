@@ -26,9 +26,8 @@ namespace ConfigLoader3
         //вспомогательный метод, чтобы преобразовать массив цветов в формат вввв (нормализованный RGBA)
         public List<VVVV.Utils.VColor.RGBAColor> GetRGBAColorList(string k)
         {
-            List<Color> c = this.Colors[k];
             List<RGBAColor> ColorList = new List<RGBAColor>();
-            foreach (Color item in c)
+            foreach (Color item in this.Colors[k])
             {
                 ColorList.Add(new RGBAColor(item.R / 255f, item.G / 255f, item.B / 255f, (item.A / 255f)));
             }
@@ -50,18 +49,15 @@ namespace ConfigLoader3
         //десериализация из json
         private void Deserialize(string json)
         {
-            Store dataout = JsonConvert.DeserializeObject<Store>(json);
-            this.Data = dataout.Data;
+            this.Data = JsonConvert.DeserializeObject<Store>(json).Data;
         }
 
         public void Save(string Path) {
-            string data = JsonConvert.SerializeObject(this, Formatting.Indented);
-            File.WriteAllText(Path, data);
+            File.WriteAllText(Path, JsonConvert.SerializeObject(this, Formatting.Indented));
         }
 
         public string GetJSON() {
-            string data = JsonConvert.SerializeObject(this, Formatting.Indented);
-            return data;
+            return JsonConvert.SerializeObject(this, Formatting.Indented);
         }
 
         internal void LoadfromJSON(string json)
