@@ -53,7 +53,7 @@ namespace ConfigLoader3
         }
 
         public void Save(string Path) {
-            File.WriteAllText(Path, JsonConvert.SerializeObject(this, Formatting.Indented));
+            File.WriteAllText(Path, GetJSON());
         }
 
         public string GetJSON() {
